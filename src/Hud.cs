@@ -117,12 +117,11 @@ public class Hud : MonoBehaviour {
 			//get the time text to display either overall track time or individual lap times
 			if (!PersistentManager.raceOver) {
 				// Formats seconds as mm:ss.cc, so 75.437 shows "01:15.43". The hundredths come
-				// from (t*100)%100, and ToString("00") can round them, so 75.999 gives "99.9"
-				// rounded to "100".
-				timeText.text = Mathf.Floor(GlobalControl.raceTime / 60).ToString("00") + ":" + Mathf.Floor(GlobalControl.raceTime % 60).ToString("00") + "." + ((GlobalControl.raceTime * 100) % 100).ToString("00");
+				// from (t*100)%100 floored, so 75.999 shows "01:15.99".
+				timeText.text = Mathf.Floor(GlobalControl.raceTime / 60).ToString("00") + ":" + Mathf.Floor(GlobalControl.raceTime % 60).ToString("00") + "." + Mathf.Floor((GlobalControl.raceTime * 100) % 100).ToString("00");
 				// lapTimes is indexed by the kart's lap, so it must hold an entry for every lap
 				// the kart can be on while the race is running.
-				lapTimeText.text = Mathf.Floor(GlobalControl.lapTimes[targetKart.lap] / 60).ToString("00") + ":" + Mathf.Floor(GlobalControl.lapTimes[targetKart.lap] % 60).ToString("00") + "." + ((GlobalControl.lapTimes[targetKart.lap] * 100) % 100).ToString("00");
+				lapTimeText.text = Mathf.Floor(GlobalControl.lapTimes[targetKart.lap] / 60).ToString("00") + ":" + Mathf.Floor(GlobalControl.lapTimes[targetKart.lap] % 60).ToString("00") + "." + Mathf.Floor((GlobalControl.lapTimes[targetKart.lap] * 100) % 100).ToString("00");
 			}
 			
 			//display the item blurs when user is bout to use an item

@@ -32,6 +32,15 @@ public class KeyControlMenu : MenuGroup {
 	
 	bool goingToDefault;
 	
+	public override void FadeIn (bool instant)
+	{
+		base.FadeIn(instant);
+		allKeys = new List<KeyCode>((KeyCode[])System.Enum.GetValues(typeof(KeyCode)));
+		UpdateOptions();
+		UpdateCaptions();
+		goingToDefault = false;
+	}
+	
 	/// <summary>
 	/// Reloads the saved input settings when the menu closes, so bindings that were chosen but not
 	/// applied are dropped.
@@ -258,8 +267,8 @@ public class KeyControlMenu : MenuGroup {
 		// the dropdown picks.
 		SettingsManager.ResetKeyDefaults();
 		
-		// The flag is never cleared here, so once set, every later ApplySettings call also uses
-		// the defaults.
+		// The flag is cleared when the menu opens again, so until then every ApplySettings call
+		// uses the defaults.
 		goingToDefault = true;
 		
 		UpdateCaptions();

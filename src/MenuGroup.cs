@@ -19,7 +19,7 @@ public class MenuGroup : MonoBehaviour {
 	
 	void Awake() {
 	
-		topMenu = F.GetTopmostParentComponent<MenuParent>(transform);
+		topMenu = (MenuParent)F.GetTopmostParentComponent<MenuParent>(transform);
 		group = GetComponent<CanvasGroup>();
 	}
 

@@ -80,6 +80,7 @@ public class MenuKartManager : MonoBehaviour {
 	public void ChooseKart() {
 		if (!kartChosen) {
 			kartChosen = true;
+			PersistentManager.playerCharIndex = activeKart;
 			
 			karts[activeKart].ChooseMe();
 		}

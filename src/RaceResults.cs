@@ -24,14 +24,14 @@ public class RaceResults : MonoBehaviour {
 	public void ShowResults() {
 
 		//display overall track time for player
-		raceTimeText.text = Mathf.Floor(GlobalControl.raceTime / 60).ToString("00") + ":" + Mathf.Floor(GlobalControl.raceTime % 60).ToString("00") + "." + ((GlobalControl.raceTime * 100) % 100).ToString("00");
+		raceTimeText.text = Mathf.Floor(GlobalControl.raceTime / 60).ToString("00") + ":" + Mathf.Floor(GlobalControl.raceTime % 60).ToString("00") + "." + Mathf.Floor((GlobalControl.raceTime * 100) % 100).ToString("00");
 		
 		//get the best lap time
 		float best = GlobalControl.raceTime;
 		// Starts from the full race time, so the best lap is never longer than the whole race. Lap
 		// slots still at zero would win the comparison.
 		for (int i = 0; i < GlobalControl.lapTimes.Length; i ++) best = Mathf.Min(best, GlobalControl.lapTimes[i]);
-		bestLapText.text = Mathf.Floor(best / 60).ToString("00") + ":" + Mathf.Floor(best % 60).ToString("00") + "." + ((best * 100) % 100).ToString("00");
+		bestLapText.text = Mathf.Floor(best / 60).ToString("00") + ":" + Mathf.Floor(best % 60).ToString("00") + "." + Mathf.Floor((best * 100) % 100).ToString("00");
 		
 		for(int i = 0; i < GlobalControl.sortedKarts.Length; i ++) {
 			// Assumes charIcons has at least as many entries as sortedKarts.

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Song {
+	public AudioClip theSong;
+	public float volume = 1;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TireMarkCreate : MonoBehaviour {
+
+	//entry 0 is set from the kart's preset
+	public Material[] tireMarkMaterials;
+}

@@ -1,0 +1,42 @@
+// Test helper: starts the game as the example does, on a fresh host and PlayerPrefs file, with the
+// game's statics back at their first values, and steps it with the example's typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class Play : IDisposable
+{
+	static Dictionary<FieldInfo, object> firstStatics;
+	protected readonly string prefsFile = Path.GetTempFileName();
+
+	/// <summary>Starts the game as a new run would; the splash gives way to the main menu after 3 s.</summary>
+	protected void Start(bool toMenu = true)
+	{
+		var fields = typeof(Kart).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly);
+		if (firstStatics == null) firstStatics = fields.ToDictionary(f => f, f => f.GetValue(null));
+		else foreach (var pair in firstStatics) pair.Key.SetValue(null, pair.Value);
+		Game.Start(prefsFile);
+		if (toMenu) Do("wait 4");
+	}
+
+	protected string Do(params string[] commands)
+	{
+		return string.Concat(commands.Select(Game.Do));
+	}
+
+	protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	public void Dispose()
+	{
+		Assert.Empty(Host.exceptions);
+		File.Delete(prefsFile);
+	}
+}
