@@ -19,6 +19,8 @@ public static class Game
 		Host.SetLayerName(KartTrigger, "Kart Item Trigger");
 		// The layer matrix: the kart's item trigger meets only items, fortune cookies and dough.
 		foreach (int layer in new[] { 0, Walls, KartBox, KartTrigger }) Physics.IgnoreLayerCollision(KartTrigger, layer);
+		// Items leave from inside their kart's box, and only meet karts through the item trigger.
+		Physics.IgnoreLayerCollision(Items, KartBox);
 		Host.executionOrder[typeof(InputMaster)] = -200;
 		Host.executionOrder[typeof(Kart)] = -100;
 		UnityEngine.Random.InitState(1);

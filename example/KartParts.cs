@@ -173,7 +173,7 @@ static class KartParts
 		Parts.Audio(berry.gameObject, Parts.Clip("Berry Bounce"));
 		AddLeftover(berry.transform, 1, "Berry Stain");
 
-		// Butter slides straight on and keeps going past walls.
+		// Butter slides straight on; a wall only makes it thud.
 		Butter butter = Thrown<Butter>("Butter", 1, 0.5f, mask);
 		butter.slides = butter.keepSpeed = butter.keepStraight = true;
 		butter.moveSpeed = 15;
@@ -231,9 +231,9 @@ static class KartParts
 		AddLeftover(syrup.transform, 1);
 
 		// The first use holds the shield round the kart, the second throws it.
-		Shield shield = Thrown<Shield>("Shield", 6, 1.5f, mask);
+		Shield shield = Thrown<Shield>("Shield", 6, 1, mask);
 		shield.multiUse = true;
-		shield.throwAngle = new Vector3(0, 0.3f, 1);
+		shield.throwAngle = new Vector3(0, 1, 1);
 		shield.throwForce = 1;
 		shield.localOffset = new Vector3(0, 0.6f, 0);
 

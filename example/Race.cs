@@ -1,6 +1,7 @@
-// Scene 2, the race: a closed circuit of boxes round an infield (lane 12 m wide, centre line 60 x 40 m
-// with corners of radius 6, driven anticlockwise from the finish line on the south straight), its track
-// points, pickups, bounds and managers, the race control and the camera rig.
+// Scene 2, the race: a closed circuit of boxes, its track points, pickups, bounds and managers, the race
+// control and the camera rig. The lane is 12 m wide round a centre line of 60 x 40 m: two 20 m straights
+// and two bends of radius 20 (a kart turns no tighter than about 20 m without drifting), driven
+// anticlockwise from the finish line on the south straight.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -11,38 +12,38 @@ static class Race
 
 	public static void Build()
 	{
-		// Ground, top at y = 0: the mud patch is cut out of the west straight; past the gap in the
-		// north wall the ground ends above the pit.
+		// Ground, top at y = 0, with the mud patch cut out of the west bend; past the gap in the north
+		// wall the ground ends above the pit. The infield's ends step round the bends' inner edge.
 		Transform track = Parts.Make("Track").transform;
 		Parts.Box("Ground", track, new Vector3(6.5f, -0.5f, 0), new Vector3(61, 1, 54));
 		Parts.Box("Ground West South", track, new Vector3(-30.5f, -0.5f, -15.5f), new Vector3(13, 1, 23));
 		Parts.Box("Ground West North", track, new Vector3(-30.5f, -0.5f, 15.5f), new Vector3(13, 1, 23));
 		Parts.Box("Mud", track, new Vector3(-30.5f, -0.5f, 0), new Vector3(13, 1, 8)).gameObject.AddComponent<GroundSurfaceInstance>().surfaceType = 1;
-		Parts.Box("Infield", track, new Vector3(0, 1, 0), new Vector3(48, 2, 28), Game.Walls);
+		Parts.Box("Infield", track, new Vector3(0, 1, 0), new Vector3(20, 2, 28), Game.Walls);
+		Parts.Box("Infield Ends", track, new Vector3(0, 1, 0), new Vector3(36, 2, 22), Game.Walls);
+		Parts.Box("Infield Tips", track, new Vector3(0, 1, 0), new Vector3(45, 2, 10), Game.Walls);
 		Parts.Box("Wall South", track, new Vector3(0, 1, -26.5f), new Vector3(74, 2, 1), Game.Walls);
 		Parts.Box("Wall North West", track, new Vector3(-20.5f, 1, 26.5f), new Vector3(33, 2, 1), Game.Walls);
 		Parts.Box("Wall North East", track, new Vector3(20.5f, 1, 26.5f), new Vector3(33, 2, 1), Game.Walls);
 		Parts.Box("Wall West", track, new Vector3(-36.5f, 1, 0), new Vector3(1, 2, 54), Game.Walls);
 		Parts.Box("Wall East", track, new Vector3(36.5f, 1, 0), new Vector3(1, 2, 54), Game.Walls);
-		Parts.Box("Boost Pad", track, new Vector3(12, 0.5f, -20), new Vector3(4, 1, 8), IgnoreRaycast, true).tag = "Boost Pad";
+		Parts.Box("Boost Pad", track, new Vector3(7, 0.5f, -20), new Vector3(4, 1, 8), IgnoreRaycast, true).tag = "Boost Pad";
 		Parts.Box("Finish Line", track, new Vector3(0, 1, -20), new Vector3(1, 2, 12), IgnoreRaycast, true).tag = "Finish Line";
 
-		// The centre line: each straight's points, then the corner's start and middle; point 0 sits on the finish line.
+		// The centre line: each straight's two points 10 m apart, then four round the bend 45° apart (the
+		// computer driver looks a second ahead and drifts only where the line turns by more than 0.2 a
+		// point); point 0 sits on the finish line.
 		var spots = new List<(Vector3 pos, Vector3 dir)>();
-		Vector3 pos = new Vector3(-24, 0, -20), dir = Vector3.right;
-		for (int side = 0; side < 4; side++)
+		for (float side = 1; side >= -1; side -= 2)
 		{
-			Vector3 left = new Vector3(-dir.z, 0, dir.x);
-			int steps = side % 2 == 0 ? 6 : 4;
-			float spacing = side % 2 == 0 ? 8 : 7;
-			for (int i = 0; i < steps; i++) spots.Add((pos + dir * spacing * i, dir));
-			pos += dir * spacing * steps;
-			spots.Add((pos, dir));
-			spots.Add((pos + (dir * Mathf.Sin(45 * Mathf.Deg2Rad) + left * (1 - Mathf.Cos(45 * Mathf.Deg2Rad))) * 6, (dir + left).normalized));
-			pos += (dir + left) * 6;
-			dir = left;
+			for (int i = 0; i < 2; i++) spots.Add((new Vector3(side * (10 * i - 10), 0, -20 * side), Vector3.right * side));
+			for (int i = 0; i < 4; i++)
+			{
+				float a = Mathf.PI * i / 4;
+				spots.Add((new Vector3(side * (10 + 20 * Mathf.Sin(a)), 0, -side * 20 * Mathf.Cos(a)), new Vector3(side * Mathf.Cos(a), 0, side * Mathf.Sin(a))));
+			}
 		}
-		spots = spots.Skip(3).Concat(spots.Take(3)).ToList();
+		spots = spots.Skip(1).Concat(spots.Take(1)).ToList();
 
 		var path = Parts.Add<TrackPath>("Track Path");
 		var points = new TrackPoint[spots.Count];
@@ -62,24 +63,25 @@ static class Race
 			points[i].bottom = -1;
 			points[i].validPoints = new[] { next, points[(i + 2) % points.Length] };
 			points[i].alternatePoints = new TrackPoint[0];
+			if (spots[i].dir.x != 1 && spots[i].dir.x != -1) points[i].bestLine = float.Parse(System.Environment.GetEnvironmentVariable("BL") ?? "0");
+			if (System.Environment.GetEnvironmentVariable("BL2") != null && (i == 1 || i == 7)) points[i].bestLine = float.Parse(System.Environment.GetEnvironmentVariable("BL2"));
 		}
 		path.RebuildPoints();
 
-		// The grid behind the finish line, staggered, the player's spot first.
+		// The grid behind the finish line, staggered; the player's spot, the first, is at the back.
 		Transform grid = Parts.Make("Start Points").transform;
 		var startPoints = new Transform[8];
 		for (int i = 0; i < 8; i++)
 		{
-			startPoints[i] = Parts.Make("Start " + (i + 1), grid, -3 - 2.5f * i, 0.5f, i % 2 == 0 ? -17.5f : -22.5f).transform;
+			startPoints[i] = Parts.Make("Start " + (i + 1), grid, -20.5f + 2.5f * i, 0.5f, i % 2 == 0 ? -22.5f : -17.5f).transform;
 			startPoints[i].rotation = Quaternion.LookRotation(Vector3.right);
 		}
 
-		// Fortune cookies across the east and west straights, dough along the north straight.
+		// A row of fortune cookies across each bend's apex, dough along the north straight.
 		Transform cookies = Parts.Make("Fortune Cookies").transform;
-		foreach (Vector3 at in new[] { 25.5f, 28.5f, 31.5f, 34.5f }.Select(x => new Vector3(x, 0.9f, 0))
-			.Concat(new[] { -25.5f, -28.5f, -31.5f, -34.5f }.Select(x => new Vector3(x, 0.9f, 8))))
+		foreach (float x in new[] { 25.5f, 28.5f, 31.5f, 34.5f, -25.5f, -28.5f, -31.5f, -34.5f })
 		{
-			BoxCollider box = Parts.Box("Fortune Cookie", cookies, at, new Vector3(1.5f, 1.5f, 1.5f), Game.Items, true);
+			BoxCollider box = Parts.Box("Fortune Cookie", cookies, new Vector3(x, 0.9f, 0), new Vector3(1.5f, 1.5f, 1.5f), Game.Items, true);
 			box.tag = "Fortune Cookie";
 			Parts.Add<MeshRenderer>("Cookie", box.transform).sharedMaterial = Parts.Material("Fortune Cookie");
 			box.gameObject.AddComponent<ParticleSystem>();
@@ -88,7 +90,7 @@ static class Race
 		Transform dough = Parts.Make("Dough").transform;
 		for (int i = 0; i < 10; i++)
 		{
-			BoxCollider box = Parts.Box("Dough", dough, new Vector3(20 - 4 * (i / 2), 0.5f, i % 2 == 0 ? 17.5f : 22.5f), new Vector3(0.6f, 0.6f, 0.6f), Game.Items, true);
+			BoxCollider box = Parts.Box("Dough", dough, new Vector3(8 - 4 * (i / 2), 0.5f, i % 2 == 0 ? 17.5f : 22.5f), new Vector3(0.6f, 0.6f, 0.6f), Game.Items, true);
 			box.tag = "Dough";
 			box.gameObject.AddComponent<MeshRenderer>().sharedMaterial = Parts.Material("Dough");
 			box.gameObject.AddComponent<Dough>().spawnTime = 5;
@@ -111,16 +113,15 @@ static class Race
 		pit.mainBounds = new Bounds(pit.transform.position, new Vector3(8, 8, 8));
 		pit.warningBounds = new Bounds(pit.transform.position, new Vector3(10, 12, 12));
 
-		// The dark stretch: the west straight.
+		// The dark stretch: the west bend.
 		var headlightBounds = Parts.Add<HeadlightBoundsManager>("Headlight Bounds", managers);
-		var dark = Parts.Make("Dark Stretch", headlightBounds.transform, -30, 2, 0).AddComponent<HeadlightBounds>();
-		dark.mainBounds = new Bounds(dark.transform.position, new Vector3(12, 8, 28));
+		var dark = Parts.Make("Dark Stretch", headlightBounds.transform, -23.5f, 2, 0).AddComponent<HeadlightBounds>();
+		dark.mainBounds = new Bounds(dark.transform.position, new Vector3(27, 8, 54));
 
-		// Respawn waypoints round the lane, each linked to the next and the previous.
+		// Respawn waypoints 1 m above every other track point, each linked to the next and the previous.
 		var waypointManager = Parts.Add<RespawnWaypointManager>("Respawn Waypoints", managers);
-		Vector3[] waypointSpots = { new Vector3(0, 1, -20), new Vector3(30, 1, -20), new Vector3(30, 1, 0), new Vector3(30, 1, 20),
-			new Vector3(0, 1, 20), new Vector3(-30, 1, 20), new Vector3(-30, 1, 0), new Vector3(-30, 1, -20) };
-		var waypoints = waypointSpots.Select((p, i) => Parts.Make("Waypoint " + (i + 1), waypointManager.transform, p.x, p.y, p.z).AddComponent<RespawnWaypoint>()).ToArray();
+		var waypoints = points.Where((p, i) => i % 2 == 0).Select((p, i) => Parts.Make("Waypoint " + (i + 1), waypointManager.transform,
+			p.transform.position.x, 1, p.transform.position.z).AddComponent<RespawnWaypoint>()).ToArray();
 		for (int i = 0; i < waypoints.Length; i++)
 			waypoints[i].connectedPoints = new[] { waypoints[(i + 1) % waypoints.Length].transform, waypoints[(i + waypoints.Length - 1) % waypoints.Length].transform };
 

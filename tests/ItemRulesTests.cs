@@ -12,6 +12,7 @@ public class ItemRulesTests : Rules
 		Assert.NotSame(first, second);
 		Assert.Same(first, pool.ActivateItem(props));
 		Assert.Same(second, pool.ActivateItem(props));
+		Assert.Same(first, pool.ActivateItem(props));
 		pool.DeactivateItem(second.GetComponent<Item>().instanceIndex);
 		Assert.Same(second, pool.ActivateItem(props));
 	}

@@ -27,6 +27,16 @@ public abstract class Play : IDisposable
 		if (toMenu) Do("wait 4");
 	}
 
+	/// <summary>From the main menu to a race of the given laps on the given kart, through the menus;
+	/// returns when the race scene has loaded, with the countdown about to run.</summary>
+	protected void StartRace(int laps = 1, int kart = 0)
+	{
+		Start();
+		Do("click Play", "wait 0.3");
+		for (int i = 0; i < kart; i++) Do("click Next");
+		Do("wait 0.2", "click Choose", "wait 0.3", "slide Laps " + laps, "click Race", "wait 0.5");
+	}
+
 	protected string Do(params string[] commands)
 	{
 		return string.Concat(commands.Select(Game.Do));

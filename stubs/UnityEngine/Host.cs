@@ -107,6 +107,8 @@ namespace UnityEngine
 
 		internal static void Added(Component c)
 		{
+			if (c is Collider col) Physics.colliders.Add(col);
+			if (c is Rigidbody rb) Physics.bodies.Add(rb);
 			if (c is MonoBehaviour mb)
 			{
 				mb.serial = ++serial;
@@ -141,6 +143,8 @@ namespace UnityEngine
 		internal static void DestroyComponent(Component c)
 		{
 			c.destroyed = true;
+			if (c is Collider col) Physics.colliders.RemoveAll(x => ReferenceEquals(x, col));
+			if (c is Rigidbody rb) Physics.bodies.RemoveAll(x => ReferenceEquals(x, rb));
 			if (c is MonoBehaviour mb)
 			{
 				behaviours.RemoveAll(x => ReferenceEquals(x, mb));
@@ -156,13 +160,6 @@ namespace UnityEngine
 				if (!go.isAsset && go.activeInHierarchy)
 					foreach (Component c in go.components)
 						if (c is T t) yield return t;
-		}
-
-		internal static IEnumerable<Component> SceneComponents()
-		{
-			foreach (GameObject go in objects)
-				if (!go.isAsset && go.activeInHierarchy)
-					foreach (Component c in go.components) yield return c;
 		}
 
 		static void RunStarts()

@@ -11,7 +11,12 @@ namespace UnityEngine
 	public class Object
 	{
 		internal bool destroyed;
-		public string name { get; set; }
+		string objectName;
+		public string name
+		{
+			get { return this is Component c && c.go != null ? c.go.name : objectName; }
+			set { if (this is Component c && c.go != null) c.go.name = value; else objectName = value; }
+		}
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -82,7 +87,6 @@ namespace UnityEngine
 		internal void Attach(Component c)
 		{
 			c.go = this;
-			c.name = name;
 			components.Add(c);
 		}
 
@@ -95,7 +99,11 @@ namespace UnityEngine
 			return c;
 		}
 
-		public T GetComponent<T>() { return (T)(object)components.FirstOrDefault(c => c is T); }
+		public T GetComponent<T>()
+		{
+			foreach (Component c in components) if (c is T found) return found;
+			return default(T);
+		}
 		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
 		public bool CompareTag(string t) { return tag == t; }
@@ -112,8 +120,7 @@ namespace UnityEngine
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 
 		public T GetComponentInChildren<T>() { return Collect<T>(transform, false, true).FirstOrDefault(); }
-		public T[] GetComponentsInChildren<T>() { return Collect<T>(transform, true, true).ToArray(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(transform, includeInactive, true).ToArray(); }
+		public T[] GetComponentsInChildren<T>() { return Collect<T>(transform, false, true).ToArray(); }
 
 		static IEnumerable<T> Collect<T>(Transform t, bool includeInactive, bool top)
 		{

@@ -53,17 +53,14 @@ namespace UnityEngine
 			get
 			{
 				Bounds box = LocalBox;
-				Vector3 min = Vector3.one * float.MaxValue, max = Vector3.one * float.MinValue;
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3 corner = box.center + Vector3.Scale(box.extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-					Vector3 p = transform.TransformPoint(corner);
-					min = Vector3.Min(min, p);
-					max = Vector3.Max(max, p);
-				}
-				return new Bounds((min + max) / 2, max - min);
+				Quaternion r = transform.rotation;
+				Vector3 e = Vector3.Scale(box.extents, transform.lossyScale);
+				Vector3 x = Abs(r * new Vector3(e.x, 0, 0)), y = Abs(r * new Vector3(0, e.y, 0)), z = Abs(r * new Vector3(0, 0, e.z));
+				return new Bounds(transform.TransformPoint(box.center), (x + y + z) * 2);
 			}
 		}
+
+		static Vector3 Abs(Vector3 v) { return new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z)); }
 	}
 
 	public class BoxCollider : Collider
@@ -127,7 +124,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			gravity = new Vector3(0, -9.81f, 0);
-			ignoredPairs.Clear(); contacts.Clear(); triggers.Clear();
+			ignoredPairs.Clear(); contacts.Clear(); triggers.Clear(); colliders.Clear(); bodies.Clear();
 			Array.Clear(ignoredLayers, 0, ignoredLayers.Length);
 		}
 
@@ -148,9 +145,12 @@ namespace UnityEngine
 			return ignoredPairs.Contains((a, b)) || ignoredLayers[a.gameObject.layer, b.gameObject.layer];
 		}
 
+		internal static readonly List<Collider> colliders = new List<Collider>();
+		internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+
 		static List<Collider> Colliders()
 		{
-			return Host.SceneComponents().OfType<Collider>().Where(c => c.enabled).ToList();
+			return colliders.Where(c => c.enabled && !c.gameObject.isAsset && c.gameObject.activeInHierarchy).ToList();
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -215,9 +215,9 @@ namespace UnityEngine
 		{
 			float dt = Time.fixedDeltaTime;
 			List<Collider> all = Colliders();
-			var bodies = Host.SceneComponents().OfType<Rigidbody>().ToList();
+			var moving = bodies.Where(b => !b.gameObject.isAsset && b.gameObject.activeInHierarchy).ToList();
 			var velocities = new Dictionary<Rigidbody, Vector3>();
-			foreach (Rigidbody rb in bodies)
+			foreach (Rigidbody rb in moving)
 			{
 				if (!rb.isKinematic)
 				{
@@ -230,17 +230,22 @@ namespace UnityEngine
 
 			var touching = new HashSet<(Collider, Collider)>();
 			var collisions = new List<(Collider, Collider, Vector3, Vector3)>();
-			foreach (Rigidbody rb in bodies)
+			Rigidbody[] owners = all.Select(c => c.attachedRigidbody).ToArray();
+			Bounds[] boxes = all.Select(c => c.bounds).ToArray();
+			foreach (Rigidbody rb in moving)
 			{
 				if (rb.isKinematic) continue;
-				foreach (Collider mine in all)
+				for (int i = 0; i < all.Count; i++)
 				{
-					if (mine.isTrigger || mine.attachedRigidbody != rb) continue;
-					foreach (Collider other in all)
+					Collider mine = all[i];
+					if (mine.isTrigger || owners[i] != rb) continue;
+					for (int j = 0; j < all.Count; j++)
 					{
-						if (other.isTrigger || other.attachedRigidbody == rb || Ignored(mine, other)) continue;
-						Bounds a = mine.bounds, b = other.bounds;
-						if (!Overlap(a, b, out int axis, out float depth)) continue;
+						Collider other = all[j];
+						if (other.isTrigger || owners[j] == rb) continue;
+						Bounds a = mine.bounds, b = boxes[j];
+						if (!Overlap(a, b, out _, out _) || Ignored(mine, other)) continue;
+						Overlap(a, b, out int axis, out float depth);
 						float side = a.center[axis] < b.center[axis] ? -1 : 1;
 						Vector3 normal = Vector3.zero;
 						normal[axis] = side;
@@ -271,13 +276,12 @@ namespace UnityEngine
 			contacts = touching;
 
 			var overlapping = new HashSet<(Collider, Collider)>();
-			Bounds[] boxes = all.Select(c => c.bounds).ToArray();
-			bool[] moving = all.Select(c => c.attachedRigidbody != null).ToArray();
+			boxes = all.Select(c => c.bounds).ToArray();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider a = all[i], b = all[j];
-					if (!a.isTrigger && !b.isTrigger || !moving[i] && !moving[j]) continue;
+					if (!a.isTrigger && !b.isTrigger || owners[i] == null && owners[j] == null) continue;
 					if (!Overlap(boxes[i], boxes[j], out _, out _) || Ignored(a, b)) continue;
 					overlapping.Add((a, b));
 					string message = triggers.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";

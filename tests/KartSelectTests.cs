@@ -1,0 +1,29 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class KartSelectTests : Play
+{
+	[Fact]
+	public void EachPresetIsShownTurningAndChoosingRecordsItWithACheer()
+	{
+		Start();
+		Do("click Play", "wait 0.5");
+		MenuKart shown = Assert.Single(Object.FindObjectsOfType<MenuKart>());
+		Assert.Same(PersistentManager.kartPresetsStatic[0], shown.preset);
+		Quaternion before = shown.transform.localRotation;
+		Do("wait 0.5");
+		Assert.NotEqual(before, shown.transform.localRotation);
+
+		Do("click Next", "wait 0.2");
+		shown = Assert.Single(Object.FindObjectsOfType<MenuKart>());
+		Assert.Same(PersistentManager.kartPresetsStatic[1], shown.preset);
+		Do("click Choose", "wait 0.5");
+		Assert.Equal(1, PersistentManager.playerCharIndex);
+		Assert.True(shown.GetComponentInChildren<Animator>().GetBool("Hit Success"));
+		Assert.Contains("Panel Track Settings", Do("look"));
+
+		Do("button Cancel", "wait 0.5", "button Cancel", "wait 0.5");
+		Assert.Contains("Panel Main", Do("look"));
+	}
+}
