@@ -63,8 +63,6 @@ static class Race
 			points[i].bottom = -1;
 			points[i].validPoints = new[] { next, points[(i + 2) % points.Length] };
 			points[i].alternatePoints = new TrackPoint[0];
-			if (spots[i].dir.x != 1 && spots[i].dir.x != -1) points[i].bestLine = float.Parse(System.Environment.GetEnvironmentVariable("BL") ?? "0");
-			if (System.Environment.GetEnvironmentVariable("BL2") != null && (i == 1 || i == 7)) points[i].bestLine = float.Parse(System.Environment.GetEnvironmentVariable("BL2"));
 		}
 		path.RebuildPoints();
 
@@ -108,10 +106,11 @@ static class Race
 		var respawnBounds = Parts.Add<RespawnBoundsManager>("Respawn Bounds", managers);
 		respawnBounds.levelBounds = new Bounds(new Vector3(0, 5, 0), new Vector3(100, 40, 80));
 		respawnBounds.levelBoundsWarning = new Bounds(new Vector3(0, 5, 0), new Vector3(80, 20, 60));
-		// The pit under the gap in the north wall: its warning box reaches up onto the lane's edge.
-		var pit = Parts.Make("Pit", respawnBounds.transform, 0, -5, 31).AddComponent<RespawnBounds>();
-		pit.mainBounds = new Bounds(pit.transform.position, new Vector3(8, 8, 8));
-		pit.warningBounds = new Bounds(pit.transform.position, new Vector3(10, 12, 12));
+		// The pit past the gap in the north wall, long enough to catch a kart driving off at speed; its
+		// warning box reaches up onto the lane's edge.
+		var pit = Parts.Make("Pit", respawnBounds.transform, 0, -5, 35).AddComponent<RespawnBounds>();
+		pit.mainBounds = new Bounds(pit.transform.position, new Vector3(8, 9, 16));
+		pit.warningBounds = new Bounds(pit.transform.position, new Vector3(10, 12, 20));
 
 		// The dark stretch: the west bend.
 		var headlightBounds = Parts.Add<HeadlightBoundsManager>("Headlight Bounds", managers);
