@@ -69,6 +69,8 @@ static class KartParts
 			kart.wheelMeshes[i] = Model("Wheel Mesh " + i, visual, corners[i, 0], 0.3f, corners[i, 1]);
 		}
 		kart.wheelCastMask = 1 | 1 << Game.Walls;
+		// The AI keeps the kart's own curve, which reverses too.
+		kart.speedCurve = AnimationCurve.EaseInOut(-1, -20, 1, 20);
 		kart.cornerCast0 = new Vector3(-0.7f, 0.4f, 1);
 		kart.cornerCast1 = new Vector3(0.7f, 0.4f, -1);
 		Parts.Box("Box Collider", rotator, new Vector3(0, 0.6f, 0), new Vector3(1.2f, 0.5f, 1.8f), Game.KartBox);

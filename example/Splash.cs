@@ -33,6 +33,8 @@ static class Splash
 			// Heavier karts pick up speed a little slower.
 			p.mass = 0.9f + 0.05f * i;
 			p.acceleration = 1.1f - 0.04f * i;
+			// Braking from a stop asks the curve for a negative input, which reverses.
+			p.speedCurve = AnimationCurve.EaseInOut(-1, -20, 1, 20);
 			pm.kartPresets[i] = p;
 		}
 		pm.menuMusic = new Song { theSong = Parts.Clip("Menu Music", 60), volume = 0.8f };

@@ -54,7 +54,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { Values()[key] = value.ToString(CultureInfo.InvariantCulture); }
 		public static float GetFloat(string key, float defaultValue = 0) { return Values().TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue; }
 		public static void SetFloat(string key, float value) { Values()[key] = value.ToString("R", CultureInfo.InvariantCulture); }
-		public static bool HasKey(string key) { return Values().ContainsKey(key); }
 		public static void Save() { File.WriteAllLines(path, Values().Select(p => p.Key + "=" + p.Value)); }
 	}
 
@@ -67,7 +66,6 @@ namespace UnityEngine
 	{
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void Log(object message) { System.Console.WriteLine(message); }
 	}
 
 	/// <summary>Draws nothing: there is no scene view.</summary>

@@ -17,19 +17,18 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float pitch = 1, volume = 1, dopplerLevel = 1;
-		public bool ignoreListenerPause, loop, playOnAwake = true;
+		public bool ignoreListenerPause, loop;
 		bool playing;
 		float startTime;
-		/// <summary>The clips played once, for a look at what the game sounded.</summary>
+		/// <summary>The last clip played once, for a look at what the game sounded.</summary>
 		[System.NonSerialized] public AudioClip lastOneShot;
-		[System.NonSerialized] public int oneShotCount;
 
 		public float time { get; set; }
 		public bool isPlaying { get { return playing && (loop || clip == null || Time.unscaledTime - startTime < clip.length); } }
 		public void Play() { playing = true; startTime = Time.unscaledTime; }
 		public void Stop() { playing = false; }
 		public void PlayOneShot(AudioClip shot) { PlayOneShot(shot, 1); }
-		public void PlayOneShot(AudioClip shot, float volumeScale) { lastOneShot = shot; oneShotCount++; }
+		public void PlayOneShot(AudioClip shot, float volumeScale) { lastOneShot = shot; }
 	}
 
 	public static class AudioListener

@@ -83,7 +83,6 @@ namespace UnityEngine
 	{
 		public Vector3 point;
 		public Vector3 normal;
-		public Collider thisCollider;
 		public Collider otherCollider;
 	}
 
@@ -91,8 +90,6 @@ namespace UnityEngine
 	{
 		public ContactPoint[] contacts;
 		public Vector3 relativeVelocity;
-		public Collider collider;
-		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
 	public struct LayerMask
@@ -307,9 +304,8 @@ namespace UnityEngine
 		{
 			var col = new Collision
 			{
-				contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = receiver, otherCollider = other } },
+				contacts = new[] { new ContactPoint { point = point, normal = normal, otherCollider = other } },
 				relativeVelocity = relative,
-				collider = other,
 			};
 			Host.SendTo(receiver.gameObject, message, col);
 			Rigidbody rb = receiver.attachedRigidbody;
