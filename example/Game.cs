@@ -23,6 +23,8 @@ public static class Game
 		Physics.IgnoreLayerCollision(Items, KartBox);
 		Host.executionOrder[typeof(InputMaster)] = -200;
 		Host.executionOrder[typeof(Kart)] = -100;
+		// The race is over before the HUD reads the lap times, which stop at the last lap.
+		Host.executionOrder[typeof(GlobalControl)] = -50;
 		UnityEngine.Random.InitState(1);
 		Host.PlayerPrefsFile = playerPrefsFile;
 		Host.scenes[0] = Splash.Build;

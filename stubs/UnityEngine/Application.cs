@@ -1,5 +1,5 @@
-// Stands in for Unity's Application, Time, PlayerPrefs and Cursor. LoadLevel asks the host to load a
-// scene at the end of the frame; PlayerPrefs are kept in a text file whose path the host sets.
+// Stands in for Unity's Application, Time, PlayerPrefs, Cursor, Debug and Gizmos (which draw nothing).
+// LoadLevel asks the host to load a scene at the end of the frame; PlayerPrefs live in a text file.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
