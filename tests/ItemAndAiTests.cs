@@ -80,7 +80,7 @@ public class ItemAndAiTests : Play
 	}
 
 	[Fact]
-	public void AiKartsFollowTheTrackDriftBoostAndUseItems()
+	public void AiKartsFollowTheTrackDriftBoostUseItemsAndBackOutWhenStuck()
 	{
 		StartRace();
 		Do("wait 4");
@@ -98,6 +98,14 @@ public class ItemAndAiTests : Play
 		Assert.All(ai, k => Assert.True(k.racePositionValue > 50));
 		Assert.True(drifted && boosted);
 		Assert.Contains(Object.FindObjectsOfType<HeldItem>(), h => h.launchKart.isAi && h.usedUses > 0);
+
+		// Nose to the south wall, a kart stuck for 3 s backs out.
+		Kart stuck = ai.First(k => !k.finishedRace);
+		float wall = Object.FindObjectsOfType<Collider>().First(c => c.name == "Wall South").bounds.max.z;
+		Place(stuck, new Vector3(20, 0, wall + 1.5f), Vector3.back);
+		float slowest = 0;
+		for (int i = 0; i < 300; i++, Host.Step()) slowest = Mathf.Min(slowest, stuck.localVel.z);
+		Assert.True(slowest < -1);
 	}
 
 	[Fact]
