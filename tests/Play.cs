@@ -15,14 +15,22 @@ public abstract class Play : IDisposable
 	static Dictionary<FieldInfo, object> firstStatics;
 	protected readonly string prefsFile = Path.GetTempFileName();
 
-	/// <summary>Starts the game as a new run would; the splash gives way to the main menu after 3 s.</summary>
-	protected void Start(bool toMenu = true)
+	protected Play() { RestoreStatics(); }
+
+	/// <summary>Puts the game's statics back at their values before the first test.</summary>
+	static void RestoreStatics()
 	{
 		var fields = typeof(Kart).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
 			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 			.Where(f => !f.IsLiteral && !f.IsInitOnly);
 		if (firstStatics == null) firstStatics = fields.ToDictionary(f => f, f => f.GetValue(null));
 		else foreach (var pair in firstStatics) pair.Key.SetValue(null, pair.Value);
+	}
+
+	/// <summary>Starts the game as a new run would; the splash gives way to the main menu after 3 s.</summary>
+	protected void Start(bool toMenu = true)
+	{
+		RestoreStatics();
 		Game.Start(prefsFile);
 		if (toMenu) Do("wait 4");
 	}
