@@ -89,6 +89,14 @@ static class Splash
 		return go.AddComponent<T>();
 	}
 
+	/// <summary>A Back button, and Cancel doing the same.</summary>
+	static void Back(MenuGroup panel, System.Action back)
+	{
+		Parts.Button("Back", panel.transform, back);
+		panel.goBack = new UnityEvent();
+		panel.goBack.AddListener(back);
+	}
+
 	static MenuParent Menu(Transform root, int kartCount)
 	{
 		UIContainer canvas = Panel<UIContainer>("Menu", root);
@@ -135,14 +143,13 @@ static class Splash
 			Object.FindObjectOfType<MenuKartManager>().ChooseKart();
 			karts.FadeToGroup(track);
 		}).gameObject;
-		void ToMain()
+		// Going back lets the driver be chosen again.
+		void Unchoose(MenuGroup from, MenuGroup to)
 		{
 			Object.FindObjectOfType<MenuKartManager>().CancelChoose();
-			karts.FadeToGroup(main);
+			from.FadeToGroup(to);
 		}
-		Parts.Button("Back", karts.transform, ToMain);
-		karts.goBack = new UnityEvent();
-		karts.goBack.AddListener(ToMain);
+		Back(karts, () => Unchoose(karts, main));
 
 		// 2 track settings
 		track.lapText = Parts.Label("Lap Text", track.transform, "Laps: 3");
@@ -150,15 +157,7 @@ static class Splash
 		Parts.Label("Difficulty Text", track.transform, "Difficulty");
 		track.difficulty = Parts.Slider("Difficulty", track.transform, 0, 10, 5);
 		track.firstSelected = Parts.Button("Race", track.transform, track.LoadRace).gameObject;
-		// Going back lets the driver be chosen again.
-		void ToKarts()
-		{
-			Object.FindObjectOfType<MenuKartManager>().CancelChoose();
-			track.FadeToGroup(karts);
-		}
-		Parts.Button("Back", track.transform, ToKarts);
-		track.goBack = new UnityEvent();
-		track.goBack.AddListener(ToKarts);
+		Back(track, () => Unchoose(track, karts));
 
 		// 3 controls: dropdown i matches case i of KeyControlMenu
 		string[] actions = { "Accelerate", "Brake", "Steer Left", "Steer Right", "Use Item", "Aim Forward", "Aim Back", "Drift",
@@ -187,9 +186,7 @@ static class Splash
 		controls.firstSelected = d[0].gameObject;
 		Parts.Button("Apply", controls.transform, controls.ApplySettings);
 		Parts.Button("Reset", controls.transform, controls.ResetInput);
-		Parts.Button("Back", controls.transform, () => controls.FadeToGroup(main));
-		controls.goBack = new UnityEvent();
-		controls.goBack.AddListener(() => controls.FadeToGroup(main));
+		Back(controls, () => controls.FadeToGroup(main));
 
 		// 10 pause
 		Parts.Label("Title", pause.transform, "Paused");

@@ -46,7 +46,7 @@ namespace UnityEngine
 			EventSystems.EventSystem.current = null;
 		}
 
-		public static void LoadFirstScene(int index = 0) { LoadScene(index, false); }
+		public static void LoadFirstScene() { LoadScene(0, false); }
 
 		/// <summary>Runs one frame of 1/60 s.</summary>
 		public static void Step()
@@ -99,11 +99,7 @@ namespace UnityEngine
 			if (sendLoaded) Send("OnLevelWasLoaded", false);
 		}
 
-		internal static void Register(GameObject go)
-		{
-			go.serial = ++serial;
-			objects.Add(go);
-		}
+		internal static void Register(GameObject go) { objects.Add(go); }
 
 		internal static void Added(Component c)
 		{

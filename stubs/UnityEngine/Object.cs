@@ -56,11 +56,9 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool active = true, isAsset, kept;
-		internal int serial;
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -68,7 +66,7 @@ namespace UnityEngine
 			Transform t = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
 			Attach(t);
 			Host.Register(this);
-			foreach (Type type in components) if (type != typeof(RectTransform) && type != typeof(Transform)) AddComponent(type);
+			foreach (Type type in components) if (type != typeof(RectTransform)) AddComponent(type);
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
@@ -119,15 +117,16 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 
-		public T GetComponentInChildren<T>() { return Collect<T>(transform, false, true).FirstOrDefault(); }
-		public T[] GetComponentsInChildren<T>() { return Collect<T>(transform, false, true).ToArray(); }
+		public T GetComponentInChildren<T>() { return Collect<T>(transform).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>() { return Collect<T>(transform).ToArray(); }
 
-		static IEnumerable<T> Collect<T>(Transform t, bool includeInactive, bool top)
+		/// <summary>The T's on t's active objects, t first, then its children depth first.</summary>
+		static IEnumerable<T> Collect<T>(Transform t)
 		{
-			if (!includeInactive && !t.gameObject.activeInHierarchy) yield break;
+			if (!t.gameObject.activeInHierarchy) yield break;
 			foreach (Component c in t.gameObject.components) if (c is T found) yield return found;
 			foreach (Transform child in t.children)
-				foreach (T found in Collect<T>(child, includeInactive, false)) yield return found;
+				foreach (T found in Collect<T>(child)) yield return found;
 		}
 	}
 
@@ -184,5 +183,5 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { }
 }

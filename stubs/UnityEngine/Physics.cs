@@ -241,8 +241,7 @@ namespace UnityEngine
 						Collider other = all[j];
 						if (other.isTrigger || owners[j] == rb) continue;
 						Bounds a = mine.bounds, b = boxes[j];
-						if (!Overlap(a, b, out _, out _) || Ignored(mine, other)) continue;
-						Overlap(a, b, out int axis, out float depth);
+						if (!Overlap(a, b, out int axis, out float depth) || Ignored(mine, other)) continue;
 						float side = a.center[axis] < b.center[axis] ? -1 : 1;
 						Vector3 normal = Vector3.zero;
 						normal[axis] = side;
@@ -267,8 +266,8 @@ namespace UnityEngine
 			{
 				string message = contacts.Contains((mine, other)) ? "OnCollisionStay" : "OnCollisionEnter";
 				Vector3 velMine = Velocity(mine, velocities), velOther = Velocity(other, velocities);
-				SendCollision(mine, other, normal, point, velOther - velMine, message);
-				SendCollision(other, mine, -normal, point, velMine - velOther, message);
+				Send(mine, message, Contact(other, normal, point, velOther - velMine));
+				Send(other, message, Contact(mine, -normal, point, velMine - velOther));
 			}
 			contacts = touching;
 
@@ -282,14 +281,14 @@ namespace UnityEngine
 					if (!Overlap(boxes[i], boxes[j], out _, out _) || Ignored(a, b)) continue;
 					overlapping.Add((a, b));
 					string message = triggers.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
-					SendTrigger(a, b, message);
-					SendTrigger(b, a, message);
+					Send(a, message, b);
+					Send(b, message, a);
 				}
 			foreach (var (a, b) in triggers)
 				if (!overlapping.Contains((a, b)) && a && b)
 				{
-					SendTrigger(a, b, "OnTriggerExit");
-					SendTrigger(b, a, "OnTriggerExit");
+					Send(a, "OnTriggerExit", b);
+					Send(b, "OnTriggerExit", a);
 				}
 			triggers = overlapping;
 		}
@@ -300,23 +299,21 @@ namespace UnityEngine
 			return rb != null && velocities.TryGetValue(rb, out Vector3 v) ? v : Vector3.zero;
 		}
 
-		static void SendCollision(Collider receiver, Collider other, Vector3 normal, Vector3 point, Vector3 relative, string message)
+		static Collision Contact(Collider other, Vector3 normal, Vector3 point, Vector3 relative)
 		{
-			var col = new Collision
+			return new Collision
 			{
 				contacts = new[] { new ContactPoint { point = point, normal = normal, otherCollider = other } },
 				relativeVelocity = relative,
 			};
-			Host.SendTo(receiver.gameObject, message, col);
-			Rigidbody rb = receiver.attachedRigidbody;
-			if (rb != null && rb.gameObject != receiver.gameObject) Host.SendTo(rb.gameObject, message, col);
 		}
 
-		static void SendTrigger(Collider receiver, Collider other, string message)
+		/// <summary>A physics message to the scripts on the collider's object and on its rigidbody's.</summary>
+		static void Send(Collider receiver, string message, object arg)
 		{
-			Host.SendTo(receiver.gameObject, message, other);
+			Host.SendTo(receiver.gameObject, message, arg);
 			Rigidbody rb = receiver.attachedRigidbody;
-			if (rb != null && rb.gameObject != receiver.gameObject) Host.SendTo(rb.gameObject, message, other);
+			if (rb != null && rb.gameObject != receiver.gameObject) Host.SendTo(rb.gameObject, message, arg);
 		}
 
 		static bool Overlap(Bounds a, Bounds b, out int axis, out float depth)

@@ -72,17 +72,12 @@ namespace UnityEngine.UI
 		public string text = "";
 	}
 
-	public class Selectable : Behaviour
-	{
-		public bool interactable = true;
-	}
-
-	public class Button : Selectable
+	public class Button : Behaviour
 	{
 		public UnityEvent onClick = new UnityEvent();
 	}
 
-	public class Slider : Selectable
+	public class Slider : Behaviour
 	{
 		public float minValue, maxValue = 1;
 		public bool wholeNumbers;
@@ -94,7 +89,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Dropdown : Selectable
+	public class Dropdown : Behaviour
 	{
 		public class OptionData
 		{
