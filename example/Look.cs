@@ -1,6 +1,7 @@
 // What `look` prints: the screen (the shown panels with their texts, buttons, sliders and dropdown
 // captions, the HUD, the results) and the view (the karts and the items out in the world).
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -17,6 +18,8 @@ static class Look
 		foreach (UIContainer container in new[] { PersistentManager.hudContainerStatic, PersistentManager.resultsContainerStatic })
 			if (container && container.GetComponent<CanvasGroup>().alpha > 0)
 				s.Append(Panel(container.name, container.transform));
+		Loader loader = Object.FindObjectOfType<Loader>();
+		if (loader && loader.warning.activeInHierarchy) s.Append(Panel(loader.warning.name, loader.warning.transform));
 		return s.ToString();
 	}
 
@@ -50,8 +53,18 @@ static class Look
 				kart.racePosition + 1, item, kart.doughBits, kart.spinningOut ? " spinning" : "", kart.respawning ? " respawning" : "",
 				kart.finishedRace ? " finished" : ""));
 		}
+		// The kart select's kart on show, chosen once the choice has made its driver cheer.
+		foreach (MenuKart shown in Object.FindObjectsOfType<MenuKart>())
+			s.AppendLine(shown.preset.charName + " on show" + (Chosen(shown) ? " chosen" : ""));
 		foreach (Item item in Object.FindObjectsOfType<Item>())
 			s.AppendLine(string.Format("{0} at ({1:0.0}, {2:0.0}, {3:0.0})", item.GetType().Name, item.transform.position.x, item.transform.position.y, item.transform.position.z));
 		return s.ToString();
+	}
+
+	static bool Chosen(MenuKart shown)
+	{
+		var manager = shown.transform.parent.GetComponent<MenuKartManager>();
+		return (bool)typeof(MenuKartManager).GetField("kartChosen", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager)
+			&& shown.GetComponentInChildren<Animator>().GetBool("Hit Success");
 	}
 }

@@ -96,7 +96,7 @@ public static class Game
 		if (button == null) return "No button " + name + " on a shown panel\n";
 		CanvasGroup group = button.GetComponentInParentGroup();
 		if (!group.interactable) return "The panel of " + name + " does not answer now\n";
-		Try(button.onClick.Invoke);
+		Host.Point(button.onClick.Invoke);
 		Host.Step();
 		return "";
 	}
@@ -106,7 +106,7 @@ public static class Game
 		MenuGroup panel = ShownPanels().FirstOrDefault(p => p.GetComponentsInChildren<Dropdown>().Length > index);
 		if (panel == null) return "No dropdown " + index + " on a shown panel\n";
 		if (!panel.GetComponent<CanvasGroup>().interactable) return "The panel does not answer now\n";
-		Try(() => panel.GetComponentsInChildren<Dropdown>()[index].value = option);
+		Host.Point(() => panel.GetComponentsInChildren<Dropdown>()[index].value = option);
 		Host.Step();
 		return "";
 	}
@@ -116,16 +116,9 @@ public static class Game
 		Slider slider = Find<Slider>(name);
 		if (slider == null) return "No slider " + name + " on a shown panel\n";
 		if (!slider.GetComponentInParentGroup().interactable) return "The panel of " + name + " does not answer now\n";
-		slider.value = value;
+		Host.Point(() => slider.value = value);
 		Host.Step();
 		return "";
-	}
-
-	/// <summary>Runs what a pointer sets off; as in Unity, an exception is logged and the game goes on.</summary>
-	static void Try(Action action)
-	{
-		try { action(); }
-		catch (Exception e) { Host.Log(e); }
 	}
 
 	static CanvasGroup GetComponentInParentGroup(this Component c)

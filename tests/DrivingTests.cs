@@ -123,7 +123,7 @@ public class DrivingTests : Play
 		Place(new Vector3(Find<RespawnBounds>().transform.position.x, 0, north), Vector3.forward);
 		Until(() => Loader.respawnWarning);
 		Host.Step();
-		Assert.True(loader.warning.activeSelf);
+		Assert.Contains("Warning: Back to the track!", Do("look"));
 		Until(() => kart.respawning);
 		Assert.True(Loader.respawning);
 		// The kart is moved back once the screen is dark, and the screen clears.
@@ -135,6 +135,7 @@ public class DrivingTests : Play
 		Assert.True(OnTrack(kart));
 		Do("wait 0.6");
 		Assert.False(kart.respawning || Loader.respawnWarning);
+		Assert.DoesNotContain("Back to the track!", Do("look"));
 
 		// A computer kart out of the level's bounds comes back without a fade.
 		Kart other = GlobalControl.allKarts[1];

@@ -43,7 +43,7 @@ namespace UnityEngine
 			holdAwake = frame = fixedStep = 0; fixedOwed = fixedTime = frameTime = 0; pendingLevel = null;
 			Time.Reset(); Input.Reset(); Physics.Reset(); LayerMask.Reset(); PlayerPrefs.Reset();
 			Application.loadedLevel = 0; AudioListener.pause = false; AudioListener.volume = 1;
-			EventSystems.EventSystem.current = null;
+			EventSystems.EventSystem.current = null; EventSystems.EventSystem.pointer.Clear();
 		}
 
 		public static void LoadFirstScene() { LoadScene(0, false); }
@@ -257,6 +257,8 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool held) { Input.Set("key " + (int)key, held); }
 		public static void SetButton(string name, bool held) { Input.Set("button " + name, held); }
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
+		/// <summary>A click, pick or slide on the UI, which the EventSystem carries out in the next frame.</summary>
+		public static void Point(Action action) { EventSystems.EventSystem.pointer.Enqueue(action); }
 		public static void SetMouseButton(int button, bool held) { Input.Set("mouse " + button, held); }
 		/// <summary>The user layers, as the project's tag manager names them.</summary>
 		public static void SetLayerName(int layer, string name) { LayerMask.names[layer] = name; }

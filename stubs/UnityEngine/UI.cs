@@ -48,7 +48,12 @@ namespace UnityEngine.EventSystems
 		public static EventSystem current { get; set; }
 		public GameObject currentSelectedGameObject { get; private set; }
 
+		/// <summary>What the pointer set off between frames, as the input module takes it.</summary>
+		internal static readonly Queue<Action> pointer = new Queue<Action>();
+
 		void Awake() { current = this; }
+		// Unity's input module runs the pointer's events inside the frame, after that frame's Starts.
+		void Update() { while (pointer.Count > 0) pointer.Dequeue()(); }
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { currentSelectedGameObject = selected; }
 	}
 }
