@@ -76,8 +76,8 @@ public class RaceFlowTests : Play
 		Assert.False(hud.countdownText.enabled);
 
 		// Through a piece of dough and a fortune cookie: the count goes up, the item rolls, then shows
-		// with a full meter.
-		player.transform.position = Find<Dough>().transform.position;
+		// with a full meter. A piece an AI kart has just taken is skipped.
+		player.transform.position = Object.FindObjectsOfType<Dough>().First(d => d.GetComponent<Collider>().enabled).transform.position;
 		Do("wait 0.1");
 		player.transform.position = Find<FortuneCookie>().transform.position;
 		Do("wait 1");
