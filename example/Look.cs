@@ -1,5 +1,6 @@
 // What `look` prints: the screen (the shown panels with their texts, buttons, sliders and dropdown
-// captions, the HUD, the results) and the view (the karts and the items out in the world).
+// captions, the HUD, the results, the respawn warning) and the view (the karts, the kart select's kart
+// on show and the items out in the world).
 using System.Linq;
 using System.Reflection;
 using System.Text;
