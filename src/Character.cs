@@ -55,7 +55,10 @@ public class Character : MonoBehaviour
         }
 
         // Only x is replaced later, so the y and z set in the scene are kept.
-        initialLookPos = lookObj.localPosition;
+        if (lookObj)
+        {
+            initialLookPos = lookObj.localPosition;
+        }
 
         // Random first timers keep characters from blinking or glancing in unison.
         blinkTime = Random.Range(0.3f, 5f);

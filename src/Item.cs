@@ -17,6 +17,7 @@ public class Item : MonoBehaviour
 	public bool slides;
 	public float bounceForce;
 	public float moveSpeed;
+	float presetMoveSpeed;
 	public bool keepSpeed;
 	public bool keepStraight;
 	public float maxFallSpeed;
@@ -48,6 +49,7 @@ public class Item : MonoBehaviour
 	public virtual void Awake()
 	{
 		rend = GetComponent<MeshRenderer>();
+		presetMoveSpeed = moveSpeed;
 		if (GetComponent<Rigidbody>())
 		{
 			rb = GetComponent<Rigidbody>();
@@ -95,7 +97,7 @@ public class Item : MonoBehaviour
 		{
 			// Launch speed scales with how aligned the throw is with kart motion: same direction
 			// doubles it, opposite zeroes it; never below the preset moveSpeed.
-			moveSpeed = Mathf.Max(moveSpeed, props.launchSpeed * 0.5f * throwForce * (1 + Vector3.Dot(props.launchRotation * Vector3.forward * actualLaunchDir, props.kartVel.normalized)));
+			moveSpeed = Mathf.Max(presetMoveSpeed, props.launchSpeed * 0.5f * throwForce * (1 + Vector3.Dot(props.launchRotation * Vector3.forward * actualLaunchDir, props.kartVel.normalized)));
 			moveDir = new Vector3(actualThrowAngle.x, 0, actualThrowAngle.z);
 			// Backward throws get only 0.5 of the upward push instead of 10 so they drop behind
 			// the kart.

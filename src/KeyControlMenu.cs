@@ -263,13 +263,11 @@ public class KeyControlMenu : MenuGroup {
 	//reset inputs to their default
 	public void ResetInput() {
 	
-		// The defaults are written at once, and the flag makes ApplySettings use them instead of
-		// the dropdown picks.
+		// The defaults are written at once, and the dropdowns move to them, so ApplySettings
+		// takes the defaults together with any key picked after this.
 		SettingsManager.ResetKeyDefaults();
 		
-		// The flag is cleared when the menu opens again, so until then every ApplySettings call
-		// uses the defaults.
-		goingToDefault = true;
+		UpdateOptions();
 		
 		UpdateCaptions();
 	}

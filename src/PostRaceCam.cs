@@ -8,9 +8,9 @@ public class PostRaceCam : CameraMover
 
     private void FixedUpdate()
     {
-        targetPos = cams[0].transform.position;
-        targetRot = cams[0].transform.rotation;
-        targetFov = cams[0].targetFov;
+        targetPos = cams[curCam].transform.position;
+        targetRot = cams[curCam].transform.rotation;
+        targetFov = cams[curCam].targetFov;
 
         if (confetti.isPlaying)
         {

@@ -65,9 +65,9 @@ public class RespawnWaypoint : MonoBehaviour
                             bool goDeeper = true;
                             if (caller != null)
                             {
-                                // Entered only if its depth is below the caller's, so unvisited
-                                // points (depth -1) are explored and deeper ones are not.
-                                goDeeper = (nextPoint.depth < caller.depth);
+                                // Entered only if unvisited (depth -1), so a loop is never walked
+                                // round again.
+                                goDeeper = (nextPoint.depth < 0);
                             }
                             if (goDeeper)
                             {

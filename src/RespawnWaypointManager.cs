@@ -56,6 +56,7 @@ public class RespawnWaypointManager : MonoBehaviour
 			if (path[i] == null)
 			{
 				path.RemoveAt (i);
+				i--;
 			}
 		}
 

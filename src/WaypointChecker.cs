@@ -86,7 +86,7 @@ public class WaypointChecker : MonoBehaviour
                     {
                         jumpAttempt = true;
                     }
-                    currentPoint = targetTrackPoint;
+                    currentPoint = pointChosen;
                     // Boost-only branches are offered only to AI karts holding a boost item.
                     targetTrackPoint = pointChosen.GetNextPoint(hasBoostItem && isAi);
                     GetPointInfo();

@@ -18,6 +18,23 @@ public class ItemRulesTests : Rules
 	}
 
 	[Fact]
+	public void SlidingItemTakesEachLaunchsSpeedButNoLessThanItsOwn()
+	{
+		Item preset = Prefab<Item>(true).GetComponent<Item>();
+		preset.slides = true;
+		preset.moveSpeed = 15;
+		preset.throwForce = 1;
+		ItemPool pool = Pool(preset.gameObject, 1).pools[0];
+		ItemLaunchProperties fast = Props(BareKart());
+		fast.launchSpeed = 100;
+		fast.kartVel = Vector3.forward;
+		Item item = pool.ActivateItem(fast).GetComponent<Item>();
+		Assert.Equal(100, item.moveSpeed);
+		pool.DeactivateItem(item.instanceIndex);
+		Assert.Equal(15, pool.ActivateItem(Props(BareKart())).GetComponent<Item>().moveSpeed);
+	}
+
+	[Fact]
 	public void ShieldTakesTheHitAndGoesBackToItsPool()
 	{
 		Kart kart = BareKart();

@@ -86,14 +86,13 @@ public class MenuRulesTests : Rules
 	static int Option(KeyCode key) { return Array.IndexOf(Enum.GetValues(typeof(KeyCode)), key); }
 
 	[Fact]
-	public void ResetMakesApplyTakeTheDefaultsUntilTheMenuOpensAgain()
+	public void ResetTakesTheDefaultsAndKeysPickedAfterIt()
 	{
 		Start();
 		InputMaster input = SettingsManager.inputController;
-		Assert.Equal("", Do("click Controls", "wait 0.2", "click Reset", "pick 0 " + Option(KeyCode.I), "click Apply"));
-		Assert.Equal(KeyCode.UpArrow, input.accelGetter.key.key0);
-		Assert.Equal("", Do("click Back", "wait 0.2", "click Controls", "wait 0.2", "pick 0 " + Option(KeyCode.I), "click Apply"));
+		Assert.Equal("", Do("click Controls", "wait 0.2", "pick 7 " + Option(KeyCode.K), "click Apply", "click Reset", "pick 0 " + Option(KeyCode.I), "click Apply"));
 		Assert.Equal(KeyCode.I, input.accelGetter.key.key0);
+		Assert.Equal(KeyCode.Space, input.driftGetter.key.key0);
 	}
 
 	[Fact]

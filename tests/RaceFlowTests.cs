@@ -137,6 +137,10 @@ public class RaceFlowTests : Play
 		Do("wait 3");
 		Assert.Equal(rig.endCam.targetPos, cam.position);
 		Assert.True(Vector3.Dot(cam.forward, (kart.position - cam.position).normalized) > 0.9f);
+		// The zoom camera: from the nearest zoom point.
+		rig.endCam.ActivateCam(1);
+		Do("wait 0.1");
+		Assert.Contains(cam.position, ((ZoomCam)rig.endCam.cams[1]).lookPoints.Select(p => p.position));
 	}
 
 	[Fact]
@@ -162,5 +166,8 @@ public class RaceFlowTests : Play
 		Transform[] route = RespawnWaypointManager.GetPathToPoint(start, w[3].transform, 10);
 		Assert.Equal(new[] { w[5], w[0], w[1], w[2], w[3] }.Select(p => p.transform), route);
 		Assert.Equal(route, RespawnWaypointManager.GetPathToPoint(start, w[3].transform, 10));
+		// Cut short after one step back; and a target off the ring leaves only the nearest point.
+		Assert.Equal(new[] { w[5], w[2], w[3] }.Select(p => p.transform), RespawnWaypointManager.GetPathToPoint(start, w[3].transform, 1));
+		Assert.Equal(new[] { w[5].transform }, RespawnWaypointManager.GetPathToPoint(start, path.points[0].transform, 10));
 	}
 }

@@ -79,7 +79,7 @@ public class TrackRulesTests : Rules
 	}
 
 	[Fact]
-	public void LapProgressRunsAlongALegAndHoldsAtTheWrap()
+	public void LapProgressRunsAlongALegHoldsAtTheWrapAndFollowsASkippedSection()
 	{
 		// A square of four 40-unit legs, from the origin to +z first.
 		GlobalControl.trackPointCountStatic = 4;
@@ -87,7 +87,7 @@ public class TrackRulesTests : Rules
 		for (int i = 0; i < 4; i++)
 		{
 			points[i].nextPoint = points[(i + 1) % 4];
-			points[i].validPoints = new[] { points[i].nextPoint };
+			points[i].validPoints = new[] { points[i].nextPoint, points[(i + 2) % 4] };
 			points[i].SnapToGround();
 		}
 		Kart kart = BareKart();
@@ -103,5 +103,9 @@ public class TrackRulesTests : Rules
 		kart.transform.position = new Vector3(0, 0, 20);
 		Host.Step();
 		Assert.Equal(0.125f, checker.lapProgress, 3);
+		// Section 1 skipped: halfway down the third leg, 4 units off its line.
+		kart.transform.position = new Vector3(36, 0, 20);
+		Host.Step();
+		Assert.Equal(0.625f, checker.lapProgress, 3);
 	}
 }
