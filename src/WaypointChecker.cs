@@ -115,8 +115,8 @@ public class WaypointChecker : MonoBehaviour
             // Lap fraction by index: with 40 points, current 10, target 11 and progress 0.5, this
             // gives 0.2625. It is not interpolated when the target index is lower, as at the wrap.
             lapProgress = targetTrackPoint.index > currentPoint.index
-                ? Mathf.Lerp((float)currentPoint.index / (GlobalControl.trackPointCountStatic * 1f), (float)targetTrackPoint.index / (GlobalControl.trackPointCountStatic * 1f), Mathf.Clamp01(progress))
-                : (float)currentPoint.index / (GlobalControl.trackPointCountStatic * 1f);
+                ? Mathf.Lerp(currentPoint.index / (GlobalControl.trackPointCountStatic * 1f), targetTrackPoint.index / (GlobalControl.trackPointCountStatic * 1f), Mathf.Clamp01(progress))
+                : currentPoint.index / (GlobalControl.trackPointCountStatic * 1f);
             // finishedLap is cleared whenever progress is below 1. At 1 or above, progress resets
             // to 0 only once finishedLap is set.
             if (lapProgress >= 1f)
@@ -148,9 +148,9 @@ public class WaypointChecker : MonoBehaviour
             // centre 0, right edge 0.5.
             if (initialSideBias < -2f)
             {
-                Vector3 LQ = targetTransform.InverseTransformPoint(theKart.rotator.position);
+                Vector3 kartLocalPos = targetTransform.InverseTransformPoint(theKart.rotator.position);
                 initialSideBias =
-                    Mathf.Clamp01(Vector3.Distance(targetTrackPoint.leftPoint, targetTransform.TransformPoint(Mathf.Max(LQ.x, targetTransform.InverseTransformPoint(targetTrackPoint.leftPoint).x), 0f, 0f)) / Vector3.Distance(targetTrackPoint.leftPoint, targetTrackPoint.rightPoint)) - 0.5f;
+                    Mathf.Clamp01(Vector3.Distance(targetTrackPoint.leftPoint, targetTransform.TransformPoint(Mathf.Max(kartLocalPos.x, targetTransform.InverseTransformPoint(targetTrackPoint.leftPoint).x), 0f, 0f)) / Vector3.Distance(targetTrackPoint.leftPoint, targetTrackPoint.rightPoint)) - 0.5f;
             }
 
             // Lerp clamps, so the biased target stays between the edge points. For example,
