@@ -160,7 +160,6 @@ public class Item : MonoBehaviour
 		if (throwable)
 		{
 			RaycastHit hit;
-			hit = new RaycastHit();
 			if (Physics.Raycast(transform.position, Vector3.down, out hit, 0.5f, groundMask, QueryTriggerInteraction.Ignore))
 			{
 				grounded = true;

@@ -25,7 +25,7 @@ public class ItemManager : MonoBehaviour
 				pools[i] = new ItemPool();
 				for (int ii = 0; ii < poolSize; ii++) 
 				{
-					pools[i].instances.Add((GameObject)Instantiate(items[i].usedItem, Vector3.zero, Quaternion.identity));
+					pools[i].instances.Add(Instantiate(items[i].usedItem, Vector3.zero, Quaternion.identity));
 					// Each instance stores its pool and list index so DeactivateItem can find it
 					// in one step. instances must therefore never be reordered.
 					pools[i].instances[pools[i].instances.Count - 1].GetComponent<Item>().im = this;
