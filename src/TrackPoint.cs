@@ -46,12 +46,12 @@ public class TrackPoint : MonoBehaviour
     public bool ContainsPoint(Vector3 point)
     {
         bool contains = false;
-        Vector3 indicator = transform.InverseTransformPoint(point);
-        if (indicator.y >= bottom)
+        Vector3 localPoint = transform.InverseTransformPoint(point);
+        if (localPoint.y >= bottom)
         {
-            if (indicator.y <= top || top == Mathf.Infinity)
+            if (localPoint.y <= top || top == Mathf.Infinity)
             {
-                if (indicator.z >= 0 && indicator.z <= length && Mathf.Abs(indicator.x) <= width * 0.5f + widthMargin)
+                if (localPoint.z >= 0 && localPoint.z <= length && Mathf.Abs(localPoint.x) <= width * 0.5f + widthMargin)
                 {
                     contains = true;
                 }
@@ -83,33 +83,33 @@ public class TrackPoint : MonoBehaviour
 
     void DrawGizmos()
     {
-        Vector3 topLeftFront = transform.TransformPoint(width * 0.5f + widthMargin, bottom, 0f);
+        Vector3 bottomRightFront = transform.TransformPoint(width * 0.5f + widthMargin, bottom, 0f);
         Vector3 bottomLeftFront = transform.TransformPoint(-width * 0.5f - widthMargin, bottom, 0f);
-        Vector3 topLeftBack = transform.TransformPoint(width * 0.5f + widthMargin, bottom, length);
+        Vector3 bottomRightBack = transform.TransformPoint(width * 0.5f + widthMargin, bottom, length);
         Vector3 bottomLeftBack = transform.TransformPoint(-width * 0.5f - widthMargin, bottom, length);
         Vector3 topRightFront = transform.TransformPoint(width * 0.5f + widthMargin, top, 0f);
-        Vector3 bottomRightFront = transform.TransformPoint(-width * 0.5f - widthMargin, top, 0f);
+        Vector3 topLeftFront = transform.TransformPoint(-width * 0.5f - widthMargin, top, 0f);
         Vector3 topRightBack = transform.TransformPoint(width * 0.5f + widthMargin, top, length);
-        Vector3 bottomRightBack = transform.TransformPoint(-width * 0.5f - widthMargin, top, length);
+        Vector3 topLeftBack = transform.TransformPoint(-width * 0.5f - widthMargin, top, length);
 
         Gizmos.DrawSphere(transform.position, 0.5f);
         Gizmos.DrawWireSphere(rightPoint, 0.5f);
         Gizmos.DrawWireSphere(leftPoint, 0.5f);
         Gizmos.DrawLine(rightPoint, leftPoint);
-        Gizmos.DrawLine(topLeftFront, bottomLeftFront);
-        Gizmos.DrawLine(topLeftBack, bottomLeftBack);
-        Gizmos.DrawLine(topLeftFront, topLeftBack);
+        Gizmos.DrawLine(bottomRightFront, bottomLeftFront);
+        Gizmos.DrawLine(bottomRightBack, bottomLeftBack);
+        Gizmos.DrawLine(bottomRightFront, bottomRightBack);
         Gizmos.DrawLine(bottomLeftFront, bottomLeftBack);
         if (top < Mathf.Infinity)
         {
-            Gizmos.DrawLine(topRightFront, bottomRightFront);
-            Gizmos.DrawLine(topRightBack, bottomRightBack);
+            Gizmos.DrawLine(topRightFront, topLeftFront);
+            Gizmos.DrawLine(topRightBack, topLeftBack);
             Gizmos.DrawLine(topRightFront, topRightBack);
-            Gizmos.DrawLine(bottomRightFront, bottomRightBack);
-            Gizmos.DrawLine(topLeftFront, topRightFront);
-            Gizmos.DrawLine(bottomLeftFront, bottomRightFront);
-            Gizmos.DrawLine(topLeftBack, topRightBack);
-            Gizmos.DrawLine(bottomLeftBack, bottomRightBack);
+            Gizmos.DrawLine(topLeftFront, topLeftBack);
+            Gizmos.DrawLine(bottomRightFront, topRightFront);
+            Gizmos.DrawLine(bottomLeftFront, topLeftFront);
+            Gizmos.DrawLine(bottomRightBack, topRightBack);
+            Gizmos.DrawLine(bottomLeftBack, topLeftBack);
         }
 
         Gizmos.color = Color.red;
