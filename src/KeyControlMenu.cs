@@ -30,7 +30,6 @@ public class KeyControlMenu : MenuGroup {
 	int chosenLookBackInput;
 	int chosenPauseInput;
 	
-	bool goingToDefault;
 	
 	public override void FadeIn (bool instant)
 	{
@@ -38,7 +37,6 @@ public class KeyControlMenu : MenuGroup {
 		allKeys = new List<KeyCode>((KeyCode[])System.Enum.GetValues(typeof(KeyCode)));
 		UpdateOptions();
 		UpdateCaptions();
-		goingToDefault = false;
 	}
 	
 	/// <summary>
@@ -275,21 +273,21 @@ public class KeyControlMenu : MenuGroup {
 	//apply the currently chosen inputs
 	public void ApplySettings() {
 	
-		//apply all settings, but if we are going to default we should use the default inputs
+		//apply all the chosen inputs
 		
-		SettingsManager.inputController.accelGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyAccel : allKeys[chosenAccelInput]);
-		SettingsManager.inputController.brakeGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyBrake : allKeys[chosenBrakeInput]);
+		SettingsManager.inputController.accelGetter.SetInputs(allKeys[chosenAccelInput]);
+		SettingsManager.inputController.brakeGetter.SetInputs(allKeys[chosenBrakeInput]);
 		// KeyAxis takes the positive key first, so the right key comes before the left, the same
 		// as the key0/key1 order used for the captions.
-		SettingsManager.inputController.steerGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeySteer : new KeyAxis(allKeys[chosenSteerRightInput], allKeys[chosenSteerLeftInput]));
-		SettingsManager.inputController.itemUseGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyItemUse : allKeys[chosenItemUseInput]);
-		SettingsManager.inputController.itemAimGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyItemAim : new KeyAxis(allKeys[chosenItemAimForwardInput], allKeys[chosenItemAimBackInput]));
-		SettingsManager.inputController.driftGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyDrift : allKeys[chosenDriftInput]);
-		SettingsManager.inputController.boostGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyBoost : allKeys[chosenBoostInput]);
-		SettingsManager.inputController.camXGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyCamX : new KeyAxis(allKeys[chosenCamRightInput], allKeys[chosenCamLeftInput]));
-		SettingsManager.inputController.camYGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyCamY : new KeyAxis(allKeys[chosenCamForwardInput], allKeys[chosenCamBackInput]));
-		SettingsManager.inputController.lookBackGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyLookBack : allKeys[chosenLookBackInput]);
-		SettingsManager.inputController.pauseGetter.SetInputs(goingToDefault ? SettingsManager.inputController.defaultKeyPause : allKeys[chosenPauseInput]);
+		SettingsManager.inputController.steerGetter.SetInputs(new KeyAxis(allKeys[chosenSteerRightInput], allKeys[chosenSteerLeftInput]));
+		SettingsManager.inputController.itemUseGetter.SetInputs(allKeys[chosenItemUseInput]);
+		SettingsManager.inputController.itemAimGetter.SetInputs(new KeyAxis(allKeys[chosenItemAimForwardInput], allKeys[chosenItemAimBackInput]));
+		SettingsManager.inputController.driftGetter.SetInputs(allKeys[chosenDriftInput]);
+		SettingsManager.inputController.boostGetter.SetInputs(allKeys[chosenBoostInput]);
+		SettingsManager.inputController.camXGetter.SetInputs(new KeyAxis(allKeys[chosenCamRightInput], allKeys[chosenCamLeftInput]));
+		SettingsManager.inputController.camYGetter.SetInputs(new KeyAxis(allKeys[chosenCamForwardInput], allKeys[chosenCamBackInput]));
+		SettingsManager.inputController.lookBackGetter.SetInputs(allKeys[chosenLookBackInput]);
+		SettingsManager.inputController.pauseGetter.SetInputs(allKeys[chosenPauseInput]);
 		
 		SettingsManager.ApplyInputSettings();
 	}
